@@ -75,7 +75,7 @@ namespace FlashPlayerUpdater
             {
                 int separator = line.IndexOf('=');
                 FieldInfo field = separator > 0 ? typeof(Settings).GetField(line.Substring(0, separator)) : null;
-                if (field == null || field.Name.StartsWith("Default"))
+                if (field == null)
                     continue;
 
                 string value = line.Substring(separator + 1);
