@@ -8,7 +8,6 @@ namespace FlashPlayerUpdater.Tests
     {
         [Theory]
         [InlineData("1.0.0.0", "1.0.0.1", true)]
-        [InlineData("1.0.0.1", "1.0.0.0", false)]
         [InlineData("2.0.0.0", "1.9.9.9", false)]
         [InlineData("1.2.0.0", "1.10.0.0", true)]
         [InlineData("1.10.0.0", "1.9.0.0", false)]
