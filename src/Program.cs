@@ -16,8 +16,8 @@ namespace FlashPlayerUpdater
         {
             try
             {
-                File.WriteAllText(Path.GetDirectoryName(folderPath) + "\\rt.txt", "1");
-                File.Delete(Path.GetDirectoryName(folderPath) + "\\rt.txt");
+                File.WriteAllText(folderPath + "\\rt.txt", "1");
+                File.Delete(folderPath + "\\rt.txt");
 
                 return true;
             }

@@ -129,8 +129,9 @@ namespace FlashPlayerUpdater
                 request.Proxy = null;
                 request.Method = "HEAD";
                 HttpWebResponse response = request.GetResponse() as HttpWebResponse;
+                HttpStatusCode statusCode = response.StatusCode;
                 response.Close();
-                return (response.StatusCode == HttpStatusCode.OK);
+                return (statusCode == HttpStatusCode.OK);
             }
             catch
             {
@@ -141,13 +142,13 @@ namespace FlashPlayerUpdater
         {
             try
             {
-                if (Directory.Exists(Path.GetDirectoryName(folderPath)) == false)
+                if (Directory.Exists(folderPath) == false)
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(folderPath));
+                    Directory.CreateDirectory(folderPath);
                 }
 
-                File.WriteAllText(Path.GetDirectoryName(folderPath) + "\\t.tmp", "1");
-                File.Delete(Path.GetDirectoryName(folderPath) + "\\t.tmp");
+                File.WriteAllText(folderPath + "\\t.tmp", "1");
+                File.Delete(folderPath + "\\t.tmp");
                 return true;
             }
             catch (Exception)
@@ -163,6 +164,7 @@ namespace FlashPlayerUpdater
                 {
                     //in this case you need admin rights to update properly, if those are not avaiable, we will unzip the update files in an diff folder
                     tmpDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + tmpDirName;
+                    Directory.CreateDirectory(tmpDir);
                 }
                 else
                 {

@@ -30,16 +30,16 @@ namespace FlashPlayerUpdater.global {
 
   internal class RegistryService {
     /// <summary>
-    /// Reads a string value into a 255-character buffer, and cbData starts at that capacity. The
-    /// return codes of open, query and close are ignored, so any failure or empty value yields
-    /// szDefaultValue.
+    /// Reads a string value into a 255-character buffer, and cbData starts at that capacity in
+    /// bytes. The return codes of open, query and close are ignored, so any failure or empty value
+    /// yields szDefaultValue.
     /// </summary>
     public static string GetRegValue(
       SafeHandle hKey,
       string lpszSubKey, string szKey,
       string szDefaultValue) {
       var value = new StringBuilder(255);
-      var cbData = (uint) value.Capacity;
+      var cbData = (uint) value.Capacity * 2;
 
       try {
         // Access 0x101 is KEY_QUERY_VALUE (0x1) plus KEY_WOW64_64KEY (0x100), so a 32-bit process
