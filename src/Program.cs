@@ -47,18 +47,18 @@ namespace FlashPlayerUpdater
             if (args.Length > 0 && args[0] == "-elevate")
                 applicationAlreadyRunning = false;
 
-            string twoDigitISOLanguageName = CultureInfo.InstalledUICulture.EnglishName.ToUpperInvariant();
+            string uiCultureEnglishName = CultureInfo.InstalledUICulture.EnglishName.ToUpperInvariant();
 
             if (applicationAlreadyRunning == false)
             {
                 bool german = false;
                 bool spanish = false;
 
-                if (twoDigitISOLanguageName.Contains("GERMAN") || args.Contains("-german"))
+                if (uiCultureEnglishName.Contains("GERMAN") || args.Contains("-german"))
                 {
                     german = true;
                 }
-                else if (twoDigitISOLanguageName.Contains("SPANISH") || args.Contains("-spanish"))
+                else if (uiCultureEnglishName.Contains("SPANISH") || args.Contains("-spanish"))
                 {
                     spanish = true;
                 }
