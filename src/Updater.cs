@@ -242,7 +242,7 @@ namespace FlashPlayerUpdater
                 string html = null;
                 Regex regex = null;
                 string latestVersion = null;
-                bool sFallback = false;
+                bool fallbackToWebsite = false;
 
                 bool isEmptyFileOnline = RemoteFileExists(EmptyTestFileUrl);
 
@@ -251,8 +251,8 @@ namespace FlashPlayerUpdater
                     //version checking and download via afpau server
                     try
                     {
-                        string json = client.DownloadString(LatestVersionScriptUrl + "&dl=1").Trim();
-                        if (json == "1")
+                        string automaticDownloadFlag = client.DownloadString(LatestVersionScriptUrl + "&dl=1").Trim();
+                        if (automaticDownloadFlag == "1")
                         {
                             mayAutomaticallyDownloadAndUpdate = true;
                         }
@@ -263,9 +263,9 @@ namespace FlashPlayerUpdater
                         Match m = matches[0];
                         latestVersion = m.Value;
                     }
-                    catch (Exception) { sFallback = true; }
+                    catch (Exception) { fallbackToWebsite = true; }
                 }
-                if (isEmptyFileOnline == false || sFallback == true)
+                if (isEmptyFileOnline == false || fallbackToWebsite == true)
                 {
                     //version checking and download via the product website
                     html = client.DownloadString(LatestVersionWebsiteUrl);
