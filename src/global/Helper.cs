@@ -104,11 +104,11 @@ namespace FlashPlayerUpdater.global {
 
       // A missing EnableLUA value converts from null to 0, so it reads as UAC disabled; any value
       // other than 1 does too.
-      var convertToInt32 = Convert.ToInt32(
+      var enableLua = Convert.ToInt32(
         Registry.GetValue(
           @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\System",
           "EnableLUA", null), CultureInfo.InvariantCulture);
-      if (convertToInt32 == 1)
+      if (enableLua == 1)
         isUacEnabled = true;
       return isUacEnabled;
     }
